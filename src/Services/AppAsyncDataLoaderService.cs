@@ -42,8 +42,10 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
         
         App.DataLoadInProgress = true;
         App.LoadingConfiguration.IsLoading = true;
-        // Six CurrentStep increments follow on a successful run, one per stage including "Færdig".
+        // Six CurrentStep increments follow on a successful run, one per stage including "Færdig";
+        // counting starts again at each run, a resume's too.
         App.LoadingConfiguration.TotalSteps = 6;
+        App.LoadingConfiguration.CurrentStep = 0;
         
         try
         {

@@ -23,6 +23,14 @@ internal class AppRestClientService : IAppRestClientService
     private const string AllDrugsUrl =
         "https://webservices.drugdata.example/V2/PRO/Praeparat/ProDrugDescriptionAllService.svc/rest/GetAll/API_USER/API_PASSWORD";
 
+    private const string ServiceAddress = "https://webservices.drugdata.example";
+
+    /// <summary>
+    /// DRUGDATA_SERVICE_URL, when set, takes the place of the service's address in url.
+    /// </summary>
+    private static string AtService(string url) =>
+        url.Replace(ServiceAddress, Environment.GetEnvironmentVariable("DRUGDATA_SERVICE_URL") ?? ServiceAddress);
+
     public AppRestClientService(IAppGzipService appGzipService, IAppAllDrugsXmlParserService appAllDrugsXmlParserService, IAppLocalFileStorageService appLocalFileStorageService)
     {
         AppGzipService = appGzipService;
@@ -61,7 +69,7 @@ internal class AppRestClientService : IAppRestClientService
 
     public async Task<string> GetAllDrugsAsync()
     {
-        return await GetStreamedRestResponse(AllDrugsUrl);
+        return await GetStreamedRestResponse(AtService(AllDrugsUrl));
         
     }
 
@@ -73,7 +81,7 @@ internal class AppRestClientService : IAppRestClientService
     {
         ArgumentNullException.ThrowIfNull(logicalId);
 
-        var drugUri = new Uri($"{DrugUrl}{logicalId}");
+        var drugUri = new Uri($"{AtService(DrugUrl)}{logicalId}");
 
         using var client = HttpClientBuilder
             .DecompressionHttpClient()
@@ -109,7 +117,7 @@ internal class AppRestClientService : IAppRestClientService
         // Reset first, so while the request is awaited the property holds an empty structure
         // rather than the previous result.
         ResultDrugSearchInfoStructure = new DrugSearchInfoStructure();
-        var serializedString = await GetStreamedRestResponse(AllDrugsSearchUrl);
+        var serializedString = await GetStreamedRestResponse(AtService(AllDrugsSearchUrl));
 
         serializedString = serializedString.Replace(" xmlns=\"http://www.drugdata.example/Services\"", "");
         // Wherever a DrugSearchResult opens right after the DrugSearchResults wrapper, or closes

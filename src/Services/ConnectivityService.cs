@@ -52,7 +52,7 @@ namespace dormelia.Services
             try
             {
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
-                var response = await client.GetAsync("https://www.google.com/generate_204");
+                var response = await client.GetAsync(Environment.GetEnvironmentVariable("CONNECTIVITY_PROBE_URL") ?? "https://www.google.com/generate_204");
                 return response.StatusCode == System.Net.HttpStatusCode.NoContent;
             }
             catch

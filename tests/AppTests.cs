@@ -1,0 +1,47 @@
+using dormelia.Domain.Interfaces;
+using dormelia.Services;
+using Host;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace dormelia.Tests;
+
+public class AppTests
+{
+    [Fact]
+    public async Task Start_and_resume_store_every_drug_and_search_result_of_the_service()
+    {
+        await using var service = await TestApp.StartServiceAsync();
+        var host = AppHost.Start(Directory.CreateTempSubdirectory().FullName);
+        var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();
+        var loaded = () => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress;
+        await TestApp.WaitUntil(loaded);
+
+        var drugs = storage.GetAllDrugs();
+        Assert.Equal(["Amoxicillin 500 mg kapsler", "Cetirizin 10 mg tabletter", "Ibuprofen 400 mg tabletter", "Paracetamol 500 mg tabletter"],
+            drugs.Select(drug => drug.Name).Order());
+        Assert.Equal(drugs.Select(drug => drug.LogicalId).Order(),
+            (await storage.GetAllDrugSearchResultsAsync()).Select(result => (int?)result.Identifier).Order());
+        foreach (var drug in drugs)
+            Assert.Contains($"<Value>{drug.LogicalId}</Value>", await new AppGzipService().FromGzipAsync(drug.ZippedContent));
+
+        await storage.DeleteUpdateInfo();
+        await storage.DeleteAllDrugsAsync();
+        host.Resume();
+        await TestApp.WaitUntil(loaded);
+        Assert.Equal(4, storage.GetAllDrugs().Count);
+        Assert.Equal(100, App.LoadingConfiguration.GetPercentage());
+    }
+
+    [Fact]
+    public async Task Start_while_offline_loads_nothing()
+    {
+        await using var service = await TestApp.StartServiceAsync(online: false);
+        var host = AppHost.Start(Directory.CreateTempSubdirectory().FullName);
+        await Task.Delay(1000);
+
+        var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();
+        Assert.False(host.App.Services.GetRequiredService<ConnectivityService>().IsOnline);
+        Assert.Null(storage.GetUpdateInfo());
+        Assert.Empty(storage.GetAllDrugs());
+    }
+}

@@ -1,0 +1,41 @@
+using System.Net;
+using System.Net.Sockets;
+using DrugData;
+using Microsoft.AspNetCore.Builder;
+
+// The app keeps its state in statics and reads its settings from the environment.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace dormelia.Tests;
+
+internal static class TestApp
+{
+    /// <summary>
+    /// Starts the drug-data service replacement and points the app at it; offline, the
+    /// connectivity probe goes to a port where nothing answers.
+    /// </summary>
+    public static async Task<WebApplication> StartServiceAsync(bool online = true)
+    {
+        var service = await DrugDataServer.StartAsync("http://127.0.0.1:0");
+        var url = service.Urls.First();
+        Environment.SetEnvironmentVariable("DRUGDATA_SERVICE_URL", url);
+        Environment.SetEnvironmentVariable("CONNECTIVITY_PROBE_URL", (online ? url : $"http://127.0.0.1:{ClosedPort()}") + "/generate_204");
+        return service;
+    }
+
+    private static int ClosedPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static async Task WaitUntil(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++)
+            await Task.Delay(50);
+        Assert.True(condition());
+    }
+}
