@@ -11,7 +11,7 @@ public class AppTests
     public async Task Start_and_resume_store_every_drug_and_search_result_of_the_service()
     {
         await using var service = await TestApp.StartServiceAsync();
-        var host = AppHost.Start(Directory.CreateTempSubdirectory().FullName);
+        var host = await AppHost.StartAsync(Directory.CreateTempSubdirectory().FullName, "http://127.0.0.1:0");
         var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();
         var loaded = () => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress;
         await TestApp.WaitUntil(loaded);
@@ -33,10 +33,26 @@ public class AppTests
     }
 
     [Fact]
+    public async Task Start_serves_the_web_view_to_a_browser()
+    {
+        await using var service = await TestApp.StartServiceAsync();
+        var host = await AppHost.StartAsync(Directory.CreateTempSubdirectory().FullName, "http://127.0.0.1:0");
+        var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();
+        using var browser = new HttpClient { BaseAddress = host.Address };
+
+        // An app route gets the host page, with the IPC script that blazor.webview.js talks through.
+        var page = await browser.GetStringAsync("drug/101");
+        Assert.Contains("<div id=\"app\">", page);
+        Assert.Contains("window.external = {", page);
+        Assert.Contains("Blazor", await browser.GetStringAsync("_framework/blazor.webview.js"));
+        await TestApp.WaitUntil(() => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress);
+    }
+
+    [Fact]
     public async Task Start_while_offline_loads_nothing()
     {
         await using var service = await TestApp.StartServiceAsync(online: false);
-        var host = AppHost.Start(Directory.CreateTempSubdirectory().FullName);
+        var host = await AppHost.StartAsync(Directory.CreateTempSubdirectory().FullName, "http://127.0.0.1:0");
         await Task.Delay(1000);
 
         var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();

@@ -1,6 +1,7 @@
 // Host stand-in: does the Android host's part for the app on this machine, and no more: the device
-// services, the app's start and window, and stop and resume.
+// services, the app's start and window, its BlazorWebView served to a browser, and stop and resume.
 using dormelia;
+using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 
@@ -12,10 +13,16 @@ public sealed class AppHost
 
     public IWindow Window { get; }
 
-    private AppHost(MauiApp app, IWindow window)
+    /// <summary>
+    /// Where the browser opens MainPage's BlazorWebView.
+    /// </summary>
+    public Uri Address { get; }
+
+    private AppHost(MauiApp app, IWindow window, Uri address)
     {
         App = app;
         Window = window;
+        Address = address;
     }
 
     /// <summary>
@@ -34,15 +41,17 @@ public sealed class AppHost
     }
 
     /// <summary>
-    /// What Android and MAUI do at launch: the app, its window, and the window's start (App.OnStart).
+    /// What Android and MAUI do at launch: the app, its window, the window's start (App.OnStart), and
+    /// the page's BlazorWebView, here served at webViewUrl.
     /// </summary>
-    public static AppHost Start(string appDataDirectory)
+    public static async Task<AppHost> StartAsync(string appDataDirectory, string webViewUrl)
     {
         UseDevice(appDataDirectory);
         var app = MauiProgram.CreateMauiApp();
         var window = app.Services.GetRequiredService<IApplication>().CreateWindow(null);
         window.Created();
-        return new AppHost(app, window);
+        var webView = (BlazorWebView)((ContentPage)((Window)window).Page!).Content;
+        return new AppHost(app, window, await webView.ServeAsync(app.Services, webViewUrl));
     }
 
     /// <summary>
