@@ -13,8 +13,7 @@ public class AppTests
         await using var service = await TestApp.StartServiceAsync();
         var host = await AppHost.StartAsync(Directory.CreateTempSubdirectory().FullName, "http://127.0.0.1:0");
         var storage = host.App.Services.GetRequiredService<IAppLocalDataStorageService>();
-        var loaded = () => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress;
-        await TestApp.WaitUntil(loaded);
+        await TestApp.WaitForRefreshAsync(storage);
 
         var drugs = storage.GetAllDrugs();
         Assert.Equal(["Amoxicillin 500 mg kapsler", "Cetirizin 10 mg tabletter", "Ibuprofen 400 mg tabletter", "Paracetamol 500 mg tabletter"],
@@ -27,7 +26,7 @@ public class AppTests
         await storage.DeleteUpdateInfo();
         await storage.DeleteAllDrugsAsync();
         host.Resume();
-        await TestApp.WaitUntil(loaded);
+        await TestApp.WaitForRefreshAsync(storage);
         Assert.Equal(4, storage.GetAllDrugs().Count);
         Assert.Equal(100, App.LoadingConfiguration.GetPercentage());
     }
@@ -45,7 +44,7 @@ public class AppTests
         Assert.Contains("<div id=\"app\">", page);
         Assert.Contains("window.external = {", page);
         Assert.Contains("Blazor", await browser.GetStringAsync("_framework/blazor.webview.js"));
-        await TestApp.WaitUntil(() => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress);
+        await TestApp.WaitForRefreshAsync(storage);
     }
 
     [Fact]

@@ -35,7 +35,7 @@ public class PageTests : IDisposable
         var page = _context.Render<Index>();
 
         page.Find("input").Input("IBU");
-        Assert.Equal("drug/102", Assert.Single(page.FindAll("li a")).GetAttribute("href"));
+        page.WaitForAssertion(() => Assert.Equal("drug/102", Assert.Single(page.FindAll("li a")).GetAttribute("href")), TestApp.Patience);
 
         page.Find("input").Input("xyz");
         Assert.Empty(page.FindAll("li"));
@@ -56,6 +56,6 @@ public class PageTests : IDisposable
         Assert.Empty(layout.FindAll("h1"));
 
         loading.IsLoading = false;
-        layout.WaitForAssertion(() => Assert.Single(layout.FindAll("h1")));
+        layout.WaitForAssertion(() => Assert.Single(layout.FindAll("h1")), TestApp.Patience);
     }
 }

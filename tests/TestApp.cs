@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using dormelia.Domain.Interfaces;
 using DrugData;
 using Microsoft.AspNetCore.Builder;
 
@@ -10,6 +11,11 @@ namespace dormelia.Tests;
 
 internal static class TestApp
 {
+    /// <summary>
+    /// How long a page may take to render what it fetched.
+    /// </summary>
+    public static readonly TimeSpan Patience = TimeSpan.FromSeconds(10);
+
     /// <summary>
     /// Starts the drug-data service replacement and points the app at it; offline, the
     /// connectivity probe goes to a port where nothing answers.
@@ -32,10 +38,14 @@ internal static class TestApp
         return port;
     }
 
-    public static async Task WaitUntil(Func<bool> condition)
+    /// <summary>
+    /// Waits until a refresh has finished and stored today's UpdateInfo.
+    /// </summary>
+    public static async Task WaitForRefreshAsync(IAppLocalDataStorageService storage)
     {
-        for (var i = 0; i < 200 && !condition(); i++)
+        var refreshed = () => storage.GetUpdateInfo()?.DataValidTo == DateTime.Today && !App.DataLoadInProgress;
+        for (var i = 0; i < 200 && !refreshed(); i++)
             await Task.Delay(50);
-        Assert.True(condition());
+        Assert.True(refreshed());
     }
 }
