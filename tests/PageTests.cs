@@ -42,6 +42,17 @@ public class PageTests : IDisposable
     }
 
     [Fact]
+    public void Search_shows_an_error_when_the_results_cannot_be_read()
+    {
+        _storage.Dispose();
+        App.LastMedicinesSearchLoad = null;
+
+        var page = _context.Render<ErrorComponent>(parameters => parameters.AddChildContent<Index>());
+
+        page.WaitForAssertion(() => Assert.Equal("Søgelisten kunne ikke læses", page.Find(".error h2").TextContent), TestApp.Patience);
+    }
+
+    [Fact]
     public void Layout_shows_the_progress_while_loading_then_the_page()
     {
         var loading = App.LoadingConfiguration;

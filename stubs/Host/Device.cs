@@ -46,7 +46,7 @@ internal sealed class HostLauncher : ILauncher
         return Task.FromResult(true);
     }
 
-    public Task<bool> OpenAsync(OpenFileRequest request) => OpenAsync(new Uri(request.File.FullPath));
+    public Task<bool> OpenAsync(OpenFileRequest request) => OpenAsync(new Uri(request.File!.FullPath));
 
     public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
 }
