@@ -4,8 +4,6 @@ using dormelia.Components.Pages;
 using dormelia.Domain.Interfaces;
 using dormelia.Domain.Models;
 using dormelia.Services;
-using Host;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace dormelia.Tests;
 
@@ -14,13 +12,7 @@ public class DrugPageTests : IDisposable
     private readonly BunitContext _context = new();
     private readonly IAppLocalDataStorageService _storage;
 
-    public DrugPageTests()
-    {
-        AppHost.UseDevice(Directory.CreateTempSubdirectory().FullName);
-        var app = MauiProgram.CreateMauiApp();
-        _storage = app.Services.GetRequiredService<IAppLocalDataStorageService>();
-        _context.Services.AddFallbackServiceProvider(app.Services);
-    }
+    public DrugPageTests() => _storage = TestApp.UseAppServices(_context);
 
     public void Dispose() => _context.Dispose();
 

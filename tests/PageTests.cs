@@ -1,9 +1,7 @@
 using Bunit;
 using dormelia.Components.Layout;
 using dormelia.Domain.Interfaces;
-using Host;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
 using Index = dormelia.Components.Pages.Index;
 
 namespace dormelia.Tests;
@@ -11,16 +9,9 @@ namespace dormelia.Tests;
 public class PageTests : IDisposable
 {
     private readonly BunitContext _context = new();
-    private readonly MauiApp _app;
     private readonly IAppLocalDataStorageService _storage;
 
-    public PageTests()
-    {
-        AppHost.UseDevice(Directory.CreateTempSubdirectory().FullName);
-        _app = MauiProgram.CreateMauiApp();
-        _storage = _app.Services.GetRequiredService<IAppLocalDataStorageService>();
-        _context.Services.AddFallbackServiceProvider(_app.Services);
-    }
+    public PageTests() => _storage = TestApp.UseAppServices(_context);
 
     public void Dispose() => _context.Dispose();
 

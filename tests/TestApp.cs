@@ -1,8 +1,11 @@
 using System.Net;
 using System.Net.Sockets;
+using Bunit;
 using dormelia.Domain.Interfaces;
 using DrugData;
+using Host;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 
 // The app keeps its state in statics and reads its settings from the environment.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,5 +50,16 @@ internal static class TestApp
         for (var i = 0; i < 200 && !refreshed(); i++)
             await Task.Delay(50);
         Assert.True(refreshed());
+    }
+
+    /// <summary>
+    /// A new app, on device services with a new app data folder, whose services the rendered pages get.
+    /// </summary>
+    public static IAppLocalDataStorageService UseAppServices(BunitContext context)
+    {
+        AppHost.UseDevice(Directory.CreateTempSubdirectory().FullName);
+        var app = MauiProgram.CreateMauiApp();
+        context.Services.AddFallbackServiceProvider(app.Services);
+        return app.Services.GetRequiredService<IAppLocalDataStorageService>();
     }
 }
