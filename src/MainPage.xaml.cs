@@ -14,7 +14,7 @@ namespace dormelia
         /// Called from page script as a static method, so it must keep this name.
         /// </summary>
         [JSInvokable]
-        public static async void HandleHrefClicked(string href)
+        public static async Task HandleHrefClicked(string href)
         {
             try
             {

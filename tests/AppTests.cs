@@ -29,6 +29,11 @@ public class AppTests
         await TestApp.WaitForRefreshAsync(storage);
         Assert.Equal(4, storage.GetAllDrugs().Count);
         Assert.Equal(100, App.LoadingConfiguration.GetPercentage());
+
+        // The caller's await ends with the load.
+        await storage.DeleteUpdateInfo();
+        await App.AppAsyncDataLoader.StartProcessAsync().WaitAsync(TestApp.Patience);
+        Assert.Equal(DateTime.Today, storage.GetUpdateInfo()?.DataValidTo);
     }
 
     [Fact]

@@ -20,14 +20,17 @@ public class DrugPageTests : IDisposable
         _context.Render<ErrorComponent>(parameters => parameters
             .AddChildContent<DrugPage>(page => page.Add(drugPage => drugPage.Identifier, identifier)));
 
-    [Fact]
-    public async Task Drug_page_shows_the_stored_drug_as_html()
+    [Theory]
+    [InlineData("", "<p>", "</p>")]
+    [InlineData("<?xml version=\"1.0\"?>", "<p>", "</p>")]
+    [InlineData("", "<div xmlns=\"http://www.w3.org/1999/xhtml\"><p xmlns=\"\" xmlns:o=\"urn:o\">", "</p></div>")]
+    public async Task Drug_page_shows_the_stored_drug_as_html(string declaration, string paragraphStart, string paragraphEnd)
     {
         // The service is not asked: its address answers nothing.
         Environment.SetEnvironmentVariable("DRUGDATA_SERVICE_URL", "http://127.0.0.1:1");
-        var xml = "<DrugDescriptionStructure><FormattedTextFieldStructures><ArrayOfFormattedTextFieldStructure>"
+        var xml = declaration + "<DrugDescriptionStructure><FormattedTextFieldStructures><ArrayOfFormattedTextFieldStructure>"
                   + "<FormattedTextFieldStructure><Name>EntityId</Name><Value>7</Value><Text><h1 id=\"praeparatnavn\">Testin 5 mg</h1></Text></FormattedTextFieldStructure>"
-                  + "<FormattedTextFieldStructure><Text><p>Se <a href=\"https://www.example.org/testin\">indlægssedlen</a>.</p></Text></FormattedTextFieldStructure>"
+                  + "<FormattedTextFieldStructure><Text>" + paragraphStart + "Se <a href=\"https://www.example.org/testin\">indlægssedlen</a>." + paragraphEnd + "</Text></FormattedTextFieldStructure>"
                   + "</ArrayOfFormattedTextFieldStructure></FormattedTextFieldStructures></DrugDescriptionStructure>";
         await _storage.InsertDrugAsync(new Drug
         {
@@ -81,14 +84,14 @@ public class DrugPageTests : IDisposable
     }
 
     [Fact]
-    public void External_link_opens_through_the_launcher()
+    public async Task External_link_opens_through_the_launcher()
     {
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
         try
         {
-            MainPage.HandleHrefClicked("https://www.example.org/indlaegsseddel/ibuprofen");
+            await MainPage.HandleHrefClicked("https://www.example.org/indlaegsseddel/ibuprofen");
         }
         finally
         {
@@ -96,5 +99,7 @@ public class DrugPageTests : IDisposable
         }
 
         Assert.Contains("Launcher: https://www.example.org/indlaegsseddel/ibuprofen", output.ToString());
+        // A link that is not absolute fails the call that the page script awaits.
+        await Assert.ThrowsAsync<Exception>(() => MainPage.HandleHrefClicked("indlaegsseddel/ibuprofen"));
     }
 }

@@ -27,7 +27,7 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
         var drugSearchInfoStructure = new DrugSearchInfoStructure();
         var drugSearchResults = new List<DrugSearchResult>();
 
-        await Task.Run(() =>
+        await Task.Run(async () =>
         {
             // Drops the default namespace so the unprefixed XPath queries below match the
             // elements.
@@ -40,7 +40,7 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
             if (validToNode != null)
             {
                 DateTime.TryParse(validToNode.InnerText, out var validTo);
-                _appLocalDataStorageService.CommitDataValidToAsync(new UpdateInfo
+                await _appLocalDataStorageService.CommitDataValidToAsync(new UpdateInfo
                 {
                     DataValidTo = validTo.ToLocalTime()
                 });

@@ -126,9 +126,6 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
         {
             App.DataLoadInProgress = false;
             App.LoadingConfiguration.IsLoading = false;
-            
-            // Flags are already cleared, but the caller's await completes only two minutes later.
-            await Task.Delay(TimeSpan.FromMinutes(2));
         }
     }
 
@@ -217,8 +214,8 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
     }
     
     /// <summary>
-    /// Variant without a re-entry guard or error handling; the drug table is deleted before
-    /// parsing.
+    /// Variant without a re-entry guard, whose errors reach the caller once the flags are cleared;
+    /// the drug table is deleted before parsing.
     /// </summary>
     public async Task StartProcessAsyncOLD()
     {
@@ -226,44 +223,50 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
         App.LoadingConfiguration.IsLoading = true;
         App.LoadingConfiguration.TotalSteps = 6;
         
-        var drugSearchInfoStructure = await _appRestClientService.GetAllDrugsSearchAsync();
-        
-        if (drugSearchInfoStructure.DrugSearchResults != null)
+        try
         {
-            // Total is result count plus 6000; e.g. 500 results give 6500, while the six 1000-step
-            // increments reach 6000.
-            App.LoadingConfiguration.TotalSteps = drugSearchInfoStructure.DrugSearchResults.Length + 6000;
-        }
+            var drugSearchInfoStructure = await _appRestClientService.GetAllDrugsSearchAsync();
         
-        App.LoadingConfiguration.CurrentStep += 1000;
-        UpdateLoadingConfiguration("Henter og gemmer søge data...");
+            if (drugSearchInfoStructure.DrugSearchResults != null)
+            {
+                // Total is result count plus 6000; e.g. 500 results give 6500, while the six 1000-step
+                // increments reach 6000.
+                App.LoadingConfiguration.TotalSteps = drugSearchInfoStructure.DrugSearchResults.Length + 6000;
+            }
         
-        if (drugSearchInfoStructure.DrugSearchResults != null)
-        {
-            await _appLocalDataStorageService.DeleteAllDrugSearchResultsAsync();
-            await _appLocalDataStorageService.InsertAllDrugSearchResultsAsync(drugSearchInfoStructure
-                .DrugSearchResults);
-        }
+            App.LoadingConfiguration.CurrentStep += 1000;
+            UpdateLoadingConfiguration("Henter og gemmer søge data...");
         
-        App.LoadingConfiguration.CurrentStep += 1000;
-        UpdateLoadingConfiguration("Henter præparat data...");
-        var AllDrugsXml = await _appRestClientService.GetAllDrugsAsync();
-        if (!string.IsNullOrWhiteSpace(AllDrugsXml))
-        {
+            if (drugSearchInfoStructure.DrugSearchResults != null)
+            {
+                await _appLocalDataStorageService.DeleteAllDrugSearchResultsAsync();
+                await _appLocalDataStorageService.InsertAllDrugSearchResultsAsync(drugSearchInfoStructure
+                    .DrugSearchResults);
+            }
+        
             App.LoadingConfiguration.CurrentStep += 1000;
-            UpdateLoadingConfiguration("Sletter præparat data...");
-            await _appLocalDataStorageService.DeleteAllDrugsAsync();
-            App.LoadingConfiguration.CurrentStep += 1000;
-            UpdateLoadingConfiguration("Parser præparat data...");
-            var drugs = await _appAllDrugsXmlParserService.ParseAllDrugsXmlAsync(AllDrugsXml);
-            App.LoadingConfiguration.CurrentStep += 1000;
-            UpdateLoadingConfiguration("Gemmer præparat data...");
-            await _appLocalDataStorageService.InsertAllDrugsAsync(drugs);
-        }
+            UpdateLoadingConfiguration("Henter præparat data...");
+            var AllDrugsXml = await _appRestClientService.GetAllDrugsAsync();
+            if (!string.IsNullOrWhiteSpace(AllDrugsXml))
+            {
+                App.LoadingConfiguration.CurrentStep += 1000;
+                UpdateLoadingConfiguration("Sletter præparat data...");
+                await _appLocalDataStorageService.DeleteAllDrugsAsync();
+                App.LoadingConfiguration.CurrentStep += 1000;
+                UpdateLoadingConfiguration("Parser præparat data...");
+                var drugs = await _appAllDrugsXmlParserService.ParseAllDrugsXmlAsync(AllDrugsXml);
+                App.LoadingConfiguration.CurrentStep += 1000;
+                UpdateLoadingConfiguration("Gemmer præparat data...");
+                await _appLocalDataStorageService.InsertAllDrugsAsync(drugs);
+            }
 
-        App.LoadingConfiguration.CurrentStep += 1000;
-        UpdateLoadingConfiguration("Færdig...");
-        App.LoadingConfiguration.IsLoading = false;
-        App.DataLoadInProgress = false;
+            App.LoadingConfiguration.CurrentStep += 1000;
+            UpdateLoadingConfiguration("Færdig...");
+        }
+        finally
+        {
+            App.LoadingConfiguration.IsLoading = false;
+            App.DataLoadInProgress = false;
+        }
     }
 }

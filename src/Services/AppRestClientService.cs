@@ -56,7 +56,7 @@ internal class AppRestClientService : IAppRestClientService
         // compressed.
         client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
             
-        var response = await client.GetAsync(newUri, HttpCompletionOption.ResponseHeadersRead);
+        using var response = await client.GetAsync(newUri, HttpCompletionOption.ResponseHeadersRead);
 
         if (response.IsSuccessStatusCode)
         {

@@ -31,9 +31,8 @@ internal class AppXslCompiledDrugService : IAppXslCompiledDrugService
         {
             var xmlDeclaration = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
 
-            // Adds a declaration when the input lacks one. Only this exact text, ignoring case,
-            // counts as present.
-            if (!inputXmlString.StartsWith(xmlDeclaration, StringComparison.InvariantCultureIgnoreCase))
+            // Adds a declaration when the input lacks one; any declaration counts as present.
+            if (!inputXmlString.StartsWith("<?xml ", StringComparison.InvariantCultureIgnoreCase))
             {
                 inputXmlString = xmlDeclaration + inputXmlString;
             }
@@ -72,8 +71,9 @@ internal class AppXslCompiledDrugService : IAppXslCompiledDrugService
             // Runs outside the lock, once the stylesheet has been set.
             xsltTransform.Transform(xdoc, null, writer);
             var output = writer.ToString();
-            // Strips empty namespace declarations, but only where a space stands on both sides.
-            output = output.Replace(" xmlns=\"\" ", "");
+            // Strips empty namespace declarations, but only where a space stands on both sides; one
+            // space stays between the parts it stood between.
+            output = output.Replace(" xmlns=\"\" ", " ");
 
             return output;
         }
@@ -95,7 +95,7 @@ internal class AppXslCompiledDrugService : IAppXslCompiledDrugService
     {
         var xmlDeclaration = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
 
-        if (!iXML.StartsWith(xmlDeclaration, StringComparison.InvariantCultureIgnoreCase))
+        if (!iXML.StartsWith("<?xml ", StringComparison.InvariantCultureIgnoreCase))
         {
             iXML = xmlDeclaration + iXML;
         }
@@ -118,7 +118,7 @@ internal class AppXslCompiledDrugService : IAppXslCompiledDrugService
             output = writer.ToString();
         }
 
-        output = output.Replace(" xmlns=\"\" ", "");
+        output = output.Replace(" xmlns=\"\" ", " ");
 
         return output;
 
