@@ -46,16 +46,16 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
                 });
             }
 
-            var searcResultNodes = xmlDocument.SelectNodes("//DrugSearchResult");
+            var searchResultNodes = xmlDocument.SelectNodes("//DrugSearchResult");
 
-            if (searcResultNodes != null)
+            if (searchResultNodes != null)
             {
-                foreach (XmlNode searcResultNode in searcResultNodes)
+                foreach (XmlNode searchResultNode in searchResultNodes)
                 {
                     var drugSearchResult = new DrugSearchResult
                     {
-                        Description = searcResultNode?.SelectSingleNode("Description")?.InnerText,
-                        Identifier = Convert.ToInt32(searcResultNode?.SelectSingleNode("Identifier")?.InnerText)
+                        Description = searchResultNode?.SelectSingleNode("Description")?.InnerText,
+                        Identifier = Convert.ToInt32(searchResultNode?.SelectSingleNode("Identifier")?.InnerText)
                     };
 
                     drugSearchResults.Add(drugSearchResult);
@@ -114,7 +114,7 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
                 {
                     // Set when a Name element reads "EntityId"; the next Value element is then
                     // taken as the drug's id.
-                    var isInt = false;
+                    var isEntityId = false;
                     while (reader.Read())
                     {
                         if (reader.NodeType != XmlNodeType.Element) continue;
@@ -126,17 +126,17 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
 
                         if (reader.Name == "Name" && reader.ReadElementContentAsString() == "EntityId")
                         {
-                            isInt = true;
+                            isEntityId = true;
                         }
 
-                        if (isInt && reader.Name == "Value")
+                        if (isEntityId && reader.Name == "Value")
                         {
                             if (int.TryParse(reader.ReadElementContentAsString(), out var id))
                             {
                                 aDrug.LogicalId = id;
                             }
 
-                            isInt = false;
+                            isEntityId = false;
                         }
 
                         // Stops reading as soon as both the name and the id are found; the rest of

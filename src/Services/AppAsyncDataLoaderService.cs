@@ -246,15 +246,15 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
         
             App.LoadingConfiguration.CurrentStep += 1000;
             UpdateLoadingConfiguration("Henter præparat data...");
-            var AllDrugsXml = await _appRestClientService.GetAllDrugsAsync();
-            if (!string.IsNullOrWhiteSpace(AllDrugsXml))
+            var allDrugsXml = await _appRestClientService.GetAllDrugsAsync();
+            if (!string.IsNullOrWhiteSpace(allDrugsXml))
             {
                 App.LoadingConfiguration.CurrentStep += 1000;
                 UpdateLoadingConfiguration("Sletter præparat data...");
                 await _appLocalDataStorageService.DeleteAllDrugsAsync();
                 App.LoadingConfiguration.CurrentStep += 1000;
                 UpdateLoadingConfiguration("Parser præparat data...");
-                var drugs = await _appAllDrugsXmlParserService.ParseAllDrugsXmlAsync(AllDrugsXml);
+                var drugs = await _appAllDrugsXmlParserService.ParseAllDrugsXmlAsync(allDrugsXml);
                 App.LoadingConfiguration.CurrentStep += 1000;
                 UpdateLoadingConfiguration("Gemmer præparat data...");
                 await _appLocalDataStorageService.InsertAllDrugsAsync(drugs);

@@ -10,6 +10,6 @@ public interface IAppRestClientService
     /// <summary>
     /// LogicalId is nullable, so callers can pass null alongside a name.
     /// </summary>
-    Task<Drug> GetDrugAsync(int? LogicalId, string name);
+    Task<Drug> GetDrugAsync(int? logicalId, string name);
     Task<string> GetAllDrugsAsync();
 }
