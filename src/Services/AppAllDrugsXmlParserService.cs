@@ -78,7 +78,7 @@ public class AppAllDrugsXmlParserService : IAppAllDrugsXmlParserService
         var drugs = new ConcurrentBag<Drug>();
 
         // Each fragment comes back without the separator tag, which is put back on the next lines.
-        var xmlFragments = await Classes.StringSplitter.SplitAsync(xml, separator[0].ToString());
+        var xmlFragments = await Classes.StringSplitter.SplitAsync(xml, separator[0]);
 
         await Parallel.ForEachAsync(xmlFragments,
             new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount },

@@ -103,10 +103,9 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
             }
 
             // Stores today's local date at midnight.
-            var now = DateTime.Now.Date;
             await _appLocalDataStorageService.SaveOrUpdateUpdateInfoAsync(new Domain.Models.UpdateInfo
             {
-                DataValidTo = now
+                DataValidTo = DateTime.Now.Date
             });
 
             App.LoadingConfiguration.CurrentStep++;
@@ -187,10 +186,9 @@ public class AppAsyncDataLoaderService : IAppAsyncDataLoaderService
                 await _appLocalDataStorageService.InsertAllDrugsAsync(drugs);
             }
 
-            var now = DateTime.Now.Date.ToLocalTime();
             await _appLocalDataStorageService.SaveOrUpdateUpdateInfoAsync(new Domain.Models.UpdateInfo
             {
-                DataValidTo = now
+                DataValidTo = DateTime.Now.Date.ToLocalTime()
             });
 
             App.LoadingConfiguration.CurrentStep++;

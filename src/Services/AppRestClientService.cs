@@ -46,8 +46,6 @@ internal class AppRestClientService : IAppRestClientService
     {
         var content = string.Empty;
 
-        var newUri = new Uri(url);
-
         using var client = HttpClientBuilder
         .DecompressionHttpClient()
         .SetTimeout(TimeSpan.FromMinutes(5))
@@ -56,7 +54,7 @@ internal class AppRestClientService : IAppRestClientService
         // compressed.
         client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
             
-        using var response = await client.GetAsync(newUri, HttpCompletionOption.ResponseHeadersRead);
+        using var response = await client.GetAsync(new Uri(url), HttpCompletionOption.ResponseHeadersRead);
 
         if (response.IsSuccessStatusCode)
         {
