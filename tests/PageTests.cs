@@ -29,7 +29,7 @@ public class PageTests : IDisposable
         page.WaitForAssertion(() => Assert.Equal("drug/102", Assert.Single(page.FindAll("li a")).GetAttribute("href")), TestApp.Patience);
 
         page.Find("input").Input("xyz");
-        Assert.Empty(page.FindAll("li"));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll("li")), TestApp.Patience);
     }
 
     [Fact]
